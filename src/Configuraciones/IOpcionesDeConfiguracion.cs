@@ -1,0 +1,6 @@
+namespace Dalrazo.Inyecciones.Configuraciones;
+
+/// <summary>
+/// Interface para configurar la aplicación
+/// </summary>
+public interface IOpcionesDeConfiguracion { }

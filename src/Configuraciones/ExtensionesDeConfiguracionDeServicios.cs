@@ -86,9 +86,9 @@ namespace Dalrazo.Inyecciones.Configuraciones {
       get {
         // An entry with no lifetime of its own takes CicloDeVida when this is read, so the default
         // follows the latest lifetime set.
-        return serviciosUsados.Select(d => d.Item3 != null ?
-          ServiceDescriptor.Describe(d.Item1, d.Item3, d.Item4 ?? CicloDeVida) :
-          ServiceDescriptor.Describe(d.Item1, d.Item2, d.Item4 ?? CicloDeVida));
+        return serviciosUsados.Select(d => d.Funcion != null ?
+          ServiceDescriptor.Describe(d.Servicio, d.Funcion, d.Ambito ?? CicloDeVida) :
+          ServiceDescriptor.Describe(d.Servicio, d.Implementacion, d.Ambito ?? CicloDeVida));
       }
     }
 
@@ -96,7 +96,7 @@ namespace Dalrazo.Inyecciones.Configuraciones {
     /// <summary>
     /// Lista de servicios usados
     /// </summary>
-    private readonly List<(Type, Type, Func<IServiceProvider, object>?, ServiceLifetime?)> serviciosUsados = [];
+    private readonly List<(Type Servicio, Type Implementacion, Func<IServiceProvider, object>? Funcion, ServiceLifetime? Ambito)> serviciosUsados = [];
     /// <summary>
     /// Ciclo de vida
     /// </summary>

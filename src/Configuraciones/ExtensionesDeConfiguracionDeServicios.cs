@@ -54,20 +54,20 @@ namespace Dalrazo.Inyecciones.Configuraciones {
     /// <returns>Colección de servicios</returns>
     public static IServiceCollection IncluyeServicio<TServicio, TImplementacion, TOpciones>(this IServiceCollection p_servicios, Action<TOpciones> p_opciones) where TServicio : class where TImplementacion : class, TServicio where TOpciones: OpcionesDeServicio, new() {
       // The options object is new on every call, so settings never carry over between services.
-      var d = new TOpciones();
+      var opciones = new TOpciones();
       // The callback runs before anything is read, so a lifetime set with TieneCicloDeVida applies
       // to all the descriptors below.
-      p_opciones(d);
-      foreach (var s in d.Descriptores) {
-        p_servicios.Add(s);
+      p_opciones(opciones);
+      foreach (var descriptor in opciones.Descriptores) {
+        p_servicios.Add(descriptor);
       }
       // The implementation is always registered as itself, so it can be resolved directly and
       // through TServicio.
-      p_servicios.Add(ServiceDescriptor.Describe(typeof(TImplementacion), typeof(TImplementacion), d.CicloDeVida));
+      p_servicios.Add(ServiceDescriptor.Describe(typeof(TImplementacion), typeof(TImplementacion), opciones.CicloDeVida));
       if (!typeof(TServicio).Equals(typeof(TImplementacion))) {
         // The service is forwarded to the implementation's registration, so within one scope both
         // resolve to the same object for Scoped or Singleton.
-        p_servicios.Add(ServiceDescriptor.Describe(typeof(TServicio), (servicios) => servicios.GetRequiredService<TImplementacion>(), d.CicloDeVida));
+        p_servicios.Add(ServiceDescriptor.Describe(typeof(TServicio), (servicios) => servicios.GetRequiredService<TImplementacion>(), opciones.CicloDeVida));
       }
       return p_servicios;
     }

@@ -81,8 +81,8 @@ namespace Dalrazo.Inyecciones.Configuraciones {
       if (configuracion != null) {
         // Binding applies the chosen section's values onto the existing instance, and keys missing
         // from the section leave the current property values in place.
-        if (configuracion is ConfiguracionEstandar<T> ee) ConfigurationBinder.Bind(ee.configuracion(p_configuracion), p_opciones);
-        else if (configuracion is ConfiguracionAMedida<T> ea) ea.configuracion(p_opciones);
+        if (configuracion is ConfiguracionEstandar<T> estandar) ConfigurationBinder.Bind(estandar.configuracion(p_configuracion), p_opciones);
+        else if (configuracion is ConfiguracionAMedida<T> aMedida) aMedida.configuracion(p_opciones);
       }
     }
 

@@ -1,6 +1,3 @@
-using System.Collections.Generic;
-using Microsoft.Extensions.DependencyInjection;
-
 namespace Dalrazo.Inyecciones.Configuraciones;
 
 /// <summary>

@@ -126,11 +126,11 @@ public class OpcionesDeInyeccionDeServiciosEnSegundoPlano : IOpcionesDeInyeccion
 
     private class ConfiguracionEstandar<T> : IConfiguracion where T : class, IHostedService
     {
-        private readonly System.Type implementacion;
+        private readonly Type implementacion;
 
         public Type Tipo => typeof( T );
 
-        public ConfiguracionEstandar(System.Type p_implementacion)
+        public ConfiguracionEstandar(Type p_implementacion)
         {
             this.implementacion = p_implementacion;
         }
